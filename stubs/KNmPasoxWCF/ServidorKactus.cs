@@ -25,8 +25,7 @@ namespace KNmPasoxWCF
 
         static void Main(string[] args)
         {
-            Abrir(args[0]);
-            Console.WriteLine("Servidor Kactus escuchando en net.tcp://localhost:" + args[0] + "/KNmPasoxWCF");
+            Console.WriteLine("Servidor Kactus escuchando en " + Abrir(args[0]).Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
 
