@@ -2,8 +2,11 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Text.RegularExpressions;
+using System.Threading;
 using KNmPasoxBD;
 using KNmPasoxWCF;
 using Xunit;
@@ -39,10 +42,10 @@ namespace KNmPasoxBD.Tests
             return pasox;
         }
 
-        static string Salida(Action accion)
+        static string Salida(Action accion, StringWriter texto = null)
         {
             TextWriter consola = Console.Out;
-            StringWriter texto = new StringWriter();
+            texto = texto ?? new StringWriter();
             Console.SetOut(texto);
             try
             {
@@ -53,6 +56,24 @@ namespace KNmPasoxBD.Tests
                 Console.SetOut(consola);
             }
             return texto.ToString();
+        }
+
+        // El servidor tarda un segundo en cada llamada que recibe.
+        class Lenta : StringWriter
+        {
+            public override void WriteLine(string linea)
+            {
+                base.WriteLine(linea);
+                Thread.Sleep(1000);
+            }
+        }
+
+        // La llamada vence cuando el servidor ya la recibió: da cuántas veces le llegó la operación.
+        static int Vencida(KNmPasox pasox, string operacion, Action accion)
+        {
+            ((IContextChannel)typeof(KNmPasox).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pasox)).OperationTimeout = TimeSpan.FromMilliseconds(300);
+            string salida = Salida(() => Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(accion).Message), new Lenta());
+            return Regex.Matches(salida, operacion).Count;
         }
 
         [Fact]
@@ -120,6 +141,7 @@ namespace KNmPasoxBD.Tests
             Assert.Equal(new object[] { "select * from nm_contr" }, (object[])salida);
             Assert.Equal(1, pasox.EjecutarSQL(new object[] { "" }, out salida, out error));
             Assert.Contains("falta el texto SQL", error);
+            Assert.Equal(1, Vencida(pasox, "EjecutarSQL", () => pasox.EjecutarSQL(new object[] { "update nm_contr" }, out salida, out error)));
         }
 
         [Fact]
@@ -159,6 +181,7 @@ namespace KNmPasoxBD.Tests
             Assert.Same(DBNull.Value, midas.AS_ApplyUpdates("dspEmpleados", "delta", 0, out errores, ref owner));
             Assert.Equal(0, errores);
             Assert.Contains("AS_Execute [dspContratos, update nm_contr, p1, owner]", Salida(() => midas.AS_Execute("dspContratos", "update nm_contr", ref parametros, ref owner)));
+            Assert.Equal(1, Vencida((KNmPasox)midas, "AS_ApplyUpdates", () => midas.AS_ApplyUpdates("dspEmpleados", "delta", 0, out errores, ref owner)));
         }
 
         [Fact]
@@ -171,15 +194,15 @@ namespace KNmPasoxBD.Tests
         }
 
         [Fact]
-        public void Tras_reiniciar_el_servidor_EjecutarSQL_inicia_sesion_de_nuevo_y_las_demas_avisan()
+        public void Tras_reiniciar_el_servidor_AS_GetRecords_inicia_sesion_de_nuevo_y_las_demas_avisan()
         {
-            KNmPasox sql = Conectar(), fecha = Conectar(), login = Conectar();
+            KNmPasox lectura = Conectar(), fecha = Conectar(), login = Conectar();
             host.Abort();
             host = ServidorKactus.Abrir(puerto);
-            object salida;
+            object salida, owner = null, parametros = "p1";
             string error;
-            Assert.Equal(0, sql.EjecutarSQL(new object[] { "select 1" }, out salida, out error));
-            Assert.Equal(new object[] { "select 1" }, (object[])salida);
+            int recs;
+            Assert.Equal("dspEmpleados: select 1", lectura.AS_GetRecords("dspEmpleados", -1, out recs, 0, "select 1", ref parametros, ref owner));
             COMException ex = Assert.Throws<COMException>(() => fecha.BuscarFechaServidor());
             Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
             Assert.Equal(0, login.ProgramLogin(new object[] { "ana", "clave" }, out salida, out error));

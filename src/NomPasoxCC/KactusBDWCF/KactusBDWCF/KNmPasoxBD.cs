@@ -51,19 +51,10 @@ namespace KNmPasoxBD
                     return cur;
                 }
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                object cur = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (cur == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return cur;
-                }
+                throw new COMException(ex.GetType().FullName + this.Message);
             }
             catch (Exception e)
             {
@@ -480,14 +471,10 @@ namespace KNmPasoxBD
                 pDataOUT = dataOUT5;
                 return respuesta;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                object[] pData = (object[])pDataIN;
-                object[] dataOUT5;
-                int respuesta=com.EjecutarSQL(pData, out dataOUT5, out pStError);
-                pDataOUT = dataOUT5;
-                return respuesta;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {
