@@ -1,5 +1,5 @@
 // Stand-in for the Kactus application server: hosts the contract IKNmPasoxWCF (IRemoteAppService)
-// over net.tcp, one instance per session. Each reply is computed from its request.
+// over net.tcp with transport security, as the client asks, one instance per session. Each reply is computed from its request.
 // Run: dotnet run --project stubs/KNmPasoxWCF -- PORT
 using System;
 using System.Collections.Generic;
@@ -17,7 +17,7 @@ namespace KNmPasoxWCF
         public static ServiceHost Abrir(string puerto)
         {
             ServiceHost host = new ServiceHost(typeof(ServidorKactus));
-            host.AddServiceEndpoint(typeof(IRemoteAppService), new NetTcpBinding(SecurityMode.None),
+            host.AddServiceEndpoint(typeof(IRemoteAppService), new NetTcpBinding(SecurityMode.Transport),
                 "net.tcp://localhost:" + puerto + "/KNmPasoxWCF");
             host.Open();
             return host;

@@ -1,7 +1,7 @@
 using System.ServiceModel;
 namespace KactusDiscovery
 {
-    // Crea el canal WCF (net.tcp, con sesión) hacia el servidor de aplicaciones Kactus.
+    // Crea el canal WCF (net.tcp, con sesión, cifrado y con el servidor autenticado por Windows) hacia el servidor de aplicaciones Kactus.
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
@@ -9,7 +9,7 @@ namespace KactusDiscovery
         // valueA: servidor de aplicaciones; valueB: puerto TCP.
         public ServiceWrapper(string valueA, string valueB)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
                 new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KNmPasoxWCF"));
             Channel = factory.CreateChannel();
         }
