@@ -2,7 +2,6 @@ using System;
 using KNmPasoxBD.ServiceReference;
 using System.ServiceModel;
 using System.Runtime.InteropServices;
-using Microsoft.Win32;
 using KactusDiscovery;
 namespace KNmPasoxBD
 {
@@ -70,7 +69,7 @@ namespace KNmPasoxBD
             }
             if (Params is System.DBNull)
             {
-                Params = ("");
+                Params = "";
             }
             object[] Params1;
             if (Params is object[] && Params is System.DBNull == false)
@@ -319,7 +318,7 @@ namespace KNmPasoxBD
                 throw new COMException(e.GetType().FullName + e.Message);
             }
         }
-        #region INmPasox Members
+        #region IKNmPasox Members
 
         public DateTime BuscarFechaServidor()
         {
@@ -334,11 +333,11 @@ namespace KNmPasoxBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message); ;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message); ;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {
@@ -358,11 +357,11 @@ namespace KNmPasoxBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message); ;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message); ;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {
@@ -385,11 +384,11 @@ namespace KNmPasoxBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message); ;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message); ;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {
@@ -411,11 +410,11 @@ namespace KNmPasoxBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message); ;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message); ;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {
