@@ -15,7 +15,7 @@ namespace KNmPasoxBD
         object g_data_in = null;
         object g_data_out = null;
         string g_Txterror;
-        string g_valueA, g_valueB;
+        string g_servidor, g_puerto;
         private String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
  
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -483,17 +483,17 @@ namespace KNmPasoxBD
         #endregion
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IRemoteAppService>(valueA, valueB).Channel;
+            g_servidor = servidor;
+            g_puerto = puerto;
+            com = new ServiceWrapper<IRemoteAppService>(servidor, puerto).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)
@@ -522,7 +522,7 @@ namespace KNmPasoxBD
     [Guid("9FD2BC84-F896-4FAA-9239-8D8D8F64FDBC")]
     public interface IKNmPasox
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
         Int32 ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         Int32 Generic(object pDataIN, out object pDataOUT);
 

@@ -6,11 +6,10 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        // valueA: servidor de aplicaciones; valueB: puerto TCP.
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KNmPasoxWCF"));
+                new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/KNmPasoxWCF"));
             Channel = factory.CreateChannel();
         }
     }
