@@ -71,19 +71,19 @@ namespace KNmPasoxBD
             {
                 Params = "";
             }
-            object[] Params1;
+            object[] ParamsArreglo;
             if (Params is object[] && Params is System.DBNull == false)
             {
-                Params1 = (object[])Params;
+                ParamsArreglo = (object[])Params;
             }
             else
             {
-                Params1 = new object[1];
-                Params1[0] = Params;
+                ParamsArreglo = new object[1];
+                ParamsArreglo[0] = Params;
             }
             try
             {
-                object cur = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params1, ref OwnerData);
+                object cur = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ParamsArreglo, ref OwnerData);
                 Params = "";
                 return cur;
             }
@@ -94,7 +94,7 @@ namespace KNmPasoxBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object cur = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params1, ref OwnerData);
+                object cur = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ParamsArreglo, ref OwnerData);
 
                 Params = "";
                 return cur;
@@ -102,7 +102,7 @@ namespace KNmPasoxBD
             catch (TimeoutException)
             {
                 InicializaServer();
-                object cur = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params1, ref OwnerData);
+                object cur = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ParamsArreglo, ref OwnerData);
                 Params = "";
                 return cur;
             }
@@ -115,19 +115,19 @@ namespace KNmPasoxBD
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] Data1;
+            object[] DataArreglo;
             if (Data is System.DBNull == false)
             {
-                Data1 = (object[])Data;
+                DataArreglo = (object[])Data;
             }
             else
             {
-                Data1 = new object[1];
-                Data1[0] = "";
+                DataArreglo = new object[1];
+                DataArreglo[0] = "";
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, Data1);
+                return com.AS_DataRequest(ProviderName, DataArreglo);
             }
             catch (FaultException ex)
             {
@@ -136,7 +136,7 @@ namespace KNmPasoxBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, Data1);
+                return com.AS_DataRequest(ProviderName, DataArreglo);
             }
             catch (TimeoutException ex)
             {
@@ -465,9 +465,9 @@ namespace KNmPasoxBD
             {
                 InicializaServer();
                 object[] pData = (object[])pDataIN;
-                object[] dataOUT5;
-                int respuesta=com.EjecutarSQL(pData, out dataOUT5, out pStError);
-                pDataOUT = dataOUT5;
+                object[] dataOUT;
+                int respuesta=com.EjecutarSQL(pData, out dataOUT, out pStError);
+                pDataOUT = dataOUT;
                 return respuesta;
             }
             catch (TimeoutException e)
