@@ -72,7 +72,7 @@ namespace KNmPasoxBD
                 Params = "";
             }
             object[] ParamsArreglo;
-            if (Params is object[] && Params is System.DBNull == false)
+            if (Params is object[])
             {
                 ParamsArreglo = (object[])Params;
             }
@@ -401,8 +401,7 @@ namespace KNmPasoxBD
             try
             {
                 object[] pData = (object[])pDataIN;
-                int respuesta = com.GenerarRMT(pData);
-                return respuesta;
+                return com.GenerarRMT(pData);
             }
             catch (FaultException ex)
             {
